@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 namespace QTBreadcrumbs {
+	internal delegate void ButtonNodeEventHandler(object sender, ButtonNodeEventArgs e);
+
 	/// <summary>
 	/// 按钮节点事件类
 	/// </summary>

@@ -17,6 +17,8 @@ using System.Reflection;
 using System.Resources;
 using System.Globalization;
 namespace RegisterQTAddressBar {
+    delegate bool EnumWndProc(IntPtr hWnd, IntPtr lParam);
+
     public partial class Form1 : Form {
         const string FILENAME_PRODUCTDLL = "QTAddressBar.dll";
         const string FILENAME_SHDOCVW = "Interop.SHDocVw.dll";
@@ -39,8 +41,8 @@ namespace RegisterQTAddressBar {
         /// RegAsm and ngen come from the directory of the running CLR, so they match the runtime
         /// hosting this installer.
         /// </summary>
-        string PATH_REGASM = RuntimeEnvironment.GetRuntimeDirectory() + "RegAsm.exe";
-        string PATH_NGEN = RuntimeEnvironment.GetRuntimeDirectory() + "ngen.exe";
+        string PATH_REGASM = Path.Combine(RuntimeEnvironment.GetRuntimeDirectory(), "RegAsm.exe");
+        string PATH_NGEN = Path.Combine(RuntimeEnvironment.GetRuntimeDirectory(), "ngen.exe");
         string path_mainmodule, path_SHDocVw;
         string PATH_TMP = string.Empty;
         bool fUserIsAdmin = false;
