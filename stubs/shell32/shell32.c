@@ -27,13 +27,13 @@ static size_t idl_size(const uint8_t *pidl)
     return n + 2;
 }
 
-/* UTF-16 to UTF-8, at most max bytes with the terminator. */
-static void to_utf8(const WCHAR *s, size_t len, char *out, size_t max)
+/* A terminated UTF-16 string to UTF-8, at most max bytes with the terminator. */
+static void to_utf8(const WCHAR *s, char *out, size_t max)
 {
     size_t o = 0;
-    for (size_t i = 0; i < len && o + 5 < max; i++) {
+    for (size_t i = 0; s[i] && o + 5 < max; i++) {
         uint32_t c = s[i];
-        if (c >= 0xD800 && c < 0xDC00 && i + 1 < len)
+        if (c >= 0xD800 && c < 0xDC00 && s[i + 1])
             c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
         if (c < 0x80) {
             out[o++] = c;
@@ -101,10 +101,7 @@ int ILRemoveLastID(uint8_t *pidl)
 void *ILCreateFromPathW(const WCHAR *path)
 {
     char utf8[PATH_MAX * 2], real[PATH_MAX];
-    size_t len = 0;
-    while (path[len])
-        len++;
-    to_utf8(path, len, utf8, sizeof utf8);
+    to_utf8(path, utf8, sizeof utf8);
     if (!realpath(utf8, real))
         return NULL;
 
@@ -161,10 +158,7 @@ intptr_t SHGetFileInfoW(const WCHAR *path, unsigned attributes, void **info, uns
     char utf8[PATH_MAX * 2];
     struct stat st;
     void *bmp = NULL;
-    size_t len = 0;
-    while (path[len])
-        len++;
-    to_utf8(path, len, utf8, sizeof utf8);
+    to_utf8(path, utf8, sizeof utf8);
     if (!(flags & SHGFI_ICON) || stat(utf8, &st) != 0 ||
         GdipCreateBitmapFromScan0(16, 16, 0, PixelFormat32bppARGB, NULL, &bmp) != 0)
         return 0;
