@@ -15,6 +15,7 @@ public class InstallerTests
 {
     static readonly string BuildDir = AppDomain.CurrentDomain.BaseDirectory;
     static readonly string TempDir = Path.Combine(Path.GetTempPath(), "TEMP_QTAddressBar\\");
+    static readonly string Regasm = Path.Combine(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory(), "RegAsm.exe");
     static readonly ResourceManager En = new ResourceManager("RegisterQTAddressBar.ResEn", typeof(Form1).Assembly);
     static readonly ResourceManager Ja = new ResourceManager("RegisterQTAddressBar.ResJa", typeof(Form1).Assembly);
 
@@ -175,7 +176,28 @@ public class InstallerTests
         Assert.False(InGac("QTAddressBar") || InGac("Interop.SHDocVw"));
         Silent("/QI");
         Assert.True(InGac("QTAddressBar"));
-        Silent("/qu");
+
+        // A RegAsm that reports an error on uninstall shows no dialog: the silent run ends.
+        File.Move(Regasm, Regasm + ".away");
+        File.WriteAllText(Regasm, "#!/bin/sh\necho error >&2\n");
+        Run("chmod", "+x " + Regasm);
+        try
+        {
+            ProcessStartInfo si = new ProcessStartInfo("mono", "RegisterQTAddressBar.exe /qu");
+            si.WorkingDirectory = BuildDir;
+            si.UseShellExecute = false;
+            using (Process p = Process.Start(si))
+            {
+                bool exited = p.WaitForExit(30000);
+                if (!exited) p.Kill();
+                Assert.True(exited);
+            }
+        }
+        finally
+        {
+            File.Delete(Regasm);
+            File.Move(Regasm + ".away", Regasm);
+        }
     }
 
     [Fact]
@@ -189,8 +211,7 @@ public class InstallerTests
         Assert.Equal(string.Empty, Run("env", "HOME=" + home + " XAUTHORITY=" + home + "/xauth mono RegisterQTAddressBar.exe /qi", "nobody"));
         Assert.False(InGac("QTAddressBar"));
 
-        string regasm = Path.Combine(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory(), "RegAsm.exe");
-        File.Move(regasm, regasm + ".away");
+        File.Move(Regasm, Regasm + ".away");
         try
         {
             Form1 form = Wizard();
@@ -199,7 +220,7 @@ public class InstallerTests
         }
         finally
         {
-            File.Move(regasm + ".away", regasm);
+            File.Move(Regasm + ".away", Regasm);
         }
 
         // The temporary folder's name is taken by a file, so nothing can be extracted.

@@ -279,7 +279,6 @@ namespace RegisterQTAddressBar {
                     // Any stderr output counts as failure, whatever the exit code.
                     if(stderr.Length != 0) {
                         Transite(-6, null, true);
-                        return;
                     }
                     else {
                         //デバッグ
@@ -327,9 +326,8 @@ namespace RegisterQTAddressBar {
                     string stderr = regasm.StandardError.ReadToEnd();
                     regasm.WaitForExit();
                     if(stderr.Length != 0) {
-                        MessageBox.Show(stderr);
+                        if(!fSilentInstall) MessageBox.Show(stderr);
                         Transite(-7, null, false);
-                        return;
                     }
                     else {
                         RefreshNativeImages(false);
