@@ -393,7 +393,7 @@ namespace QTBreadcrumbs
                         {
                             using (SolidBrush brw = new SolidBrush(clrBack))
                             {
-                                g.FillRectangle(brw, new Rectangle(Bounds.X + 22, Bounds.Y, Bounds.Width - 22 - 49, Bounds.Height));
+                                g.FillRectangle(brw, new Rectangle(22, 0, Width - 22 - 49, Height));
                             }
                         }
                         DropDownButtonClicked(this,
@@ -582,9 +582,7 @@ namespace QTBreadcrumbs
             if (fRequiredRrefreshIndices)
             {
                 fRequiredRrefreshIndices = false;
-                // Bounds is in parent coordinates, so this test is only exact when the control
-                // sits at its parent's origin.
-                if (RectangleToScreen(Bounds).Contains(Control.MousePosition))
+                if (RectangleToScreen(ClientRectangle).Contains(Control.MousePosition))
                 {
                     NotifyMouseMove();
                     Invalidate();
