@@ -108,7 +108,7 @@ public class BreadcrumbsTests : IDisposable
     }
 
     int NodeX(int i) { return Field<int[]>("arrXStrings")[i] + Field<int[]>("arrStringWidths")[i] / 2; }
-    int SeparatorX(int i) { return Field<int[]>("arrXSeaprators")[i] + 8; }
+    int SeparatorX(int i) { return Field<int[]>("arrXSeparators")[i] + 8; }
 
     [Fact]
     public void SetAddressMakesOneNodePerLevelAndCutsLongNames()

@@ -38,7 +38,7 @@ namespace QTBreadcrumbs
         ///<summary>True when all levels are displayed.</summary>
         bool fAllLevelDisplayed;
         ///<summary>True if need to refresh indices.</summary>
-        bool fRequiredRrefreshIndices;
+        bool fRequiredRefreshIndices;
         ///<summary>True if combobox dropped down.</summary>
         bool fComboBoxDroppedDown;
         ///<summary>The level of the node to display first.</summary>
@@ -60,7 +60,7 @@ namespace QTBreadcrumbs
         ///<summary>The X coordinates of the strings.</summary>
         int[] arrXStrings;
         ///<summary>The X coordinates of the separators.</summary>
-        int[] arrXSeaprators;
+        int[] arrXSeparators;
         ///<summary>Color of the text of breadcrumbs.</summary>
         Color clrText;
         ///<summary>The background color of the breadcrumbs.</summary>
@@ -186,7 +186,7 @@ namespace QTBreadcrumbs
 
             Boolean fMoveOccurred = false;
 
-            if (arrXSeaprators == null || arrXStrings == null || !fOncePainted)
+            if (arrXSeparators == null || arrXStrings == null || !fOncePainted)
             {
                 iCurrentNodeOver = -6;
                 base.OnMouseMove(e);
@@ -242,11 +242,11 @@ namespace QTBreadcrumbs
             }
             else
             {
-                for (int i = 0; i < arrXSeaprators.Length; i++)
+                for (int i = 0; i < arrXSeparators.Length; i++)
                 {
                     // Separators are tested before node text because the separator area starts
                     // where the text area ends.
-                    if (e.X > arrXSeaprators[i] - 1 && e.X < arrXSeaprators[i] + SEPARATOR_WIDTH)
+                    if (e.X > arrXSeparators[i] - 1 && e.X < arrXSeparators[i] + SEPARATOR_WIDTH)
                     {
                         iSeparatorToDraw = i;
                         if (fButtonPressing && MouseMoveWithNodePressed != null && iCurrentNodeOver != i)
@@ -579,9 +579,9 @@ namespace QTBreadcrumbs
 
             // After SetAddress the layout changes, so hover state is worked out again against the
             // new positions, but only if the pointer is over the control.
-            if (fRequiredRrefreshIndices)
+            if (fRequiredRefreshIndices)
             {
-                fRequiredRrefreshIndices = false;
+                fRequiredRefreshIndices = false;
                 if (RectangleToScreen(ClientRectangle).Contains(Control.MousePosition))
                 {
                     NotifyMouseMove();
@@ -624,15 +624,15 @@ namespace QTBreadcrumbs
                 // only that node is drawn, clipped.
                 if (fullWidth >= arrStringWidths[arrStringWidths.Length - 1])
                 {
-                    int sumation = 0;
+                    int summation = 0;
                     // Walks from the deepest node toward the root, adding each node's width plus
                     // one separator while it still fits. On overflow it steps back one level so
                     // the node that did not fit is left out.
-                    while (fullWidth > sumation)
+                    while (fullWidth > summation)
                     {
-                        if (fullWidth > sumation + SEPARATOR_WIDTH + arrStringWidths[iStartLevel])
+                        if (fullWidth > summation + SEPARATOR_WIDTH + arrStringWidths[iStartLevel])
                         {
-                            sumation += (SEPARATOR_WIDTH + arrStringWidths[iStartLevel]);
+                            summation += (SEPARATOR_WIDTH + arrStringWidths[iStartLevel]);
                         }
                         else
                         {
@@ -662,13 +662,13 @@ namespace QTBreadcrumbs
                 arrXStrings = new int[arrStrAddress.Length];
                 if (fLastHasChild)
                 {
-                    arrXSeaprators = new int[arrStrAddress.Length];
+                    arrXSeparators = new int[arrStrAddress.Length];
                 }
                 else
                 {
                     // With no child folder under the last node, it has no separator, so there is
                     // one separator fewer than nodes.
-                    arrXSeaprators = new int[arrStrAddress.Length - 1];
+                    arrXSeparators = new int[arrStrAddress.Length - 1];
                 }
                 for (int i = iStartLevel; i < arrStrAddress.Length; i++)
                 {
@@ -731,7 +731,7 @@ namespace QTBreadcrumbs
                             g.DrawImage(Resource_Images.imgBreadcrumb_Button_Cold, new Rectangle(x, 1, SEPARATOR_WIDTH, 22));
                         }
 
-                        arrXSeaprators[i] = x;
+                        arrXSeparators[i] = x;
                         x += SEPARATOR_WIDTH;
                     }
                     else
@@ -814,7 +814,7 @@ namespace QTBreadcrumbs
                 this.fOncePainted = false;
                 CreateText(pIDL);
                 this.fSuppressPaint = false;
-                this.fRequiredRrefreshIndices = true;
+                this.fRequiredRefreshIndices = true;
                 Invalidate();
             }
         }
@@ -865,11 +865,11 @@ namespace QTBreadcrumbs
                 arrXStrings = new int[arrStrAddress.Length];
                 if (fLastHasChild)
                 {
-                    arrXSeaprators = new int[arrStrAddress.Length];
+                    arrXSeparators = new int[arrStrAddress.Length];
                 }
                 else
                 {
-                    arrXSeaprators = new int[arrStrAddress.Length - 1];
+                    arrXSeparators = new int[arrStrAddress.Length - 1];
                 }
 
                 using (Graphics g = this.CreateGraphics())
@@ -992,9 +992,9 @@ namespace QTBreadcrumbs
                 return -5;
             }
 
-            for (int i = 0; i < arrXSeaprators.Length; i++)
+            for (int i = 0; i < arrXSeparators.Length; i++)
             {
-                if (pnt.X > arrXSeaprators[i] - 1 && pnt.X < arrXSeaprators[i] + SEPARATOR_WIDTH)
+                if (pnt.X > arrXSeparators[i] - 1 && pnt.X < arrXSeparators[i] + SEPARATOR_WIDTH)
                 {
                     iSeparatorToDraw = i;
                     Invalidate();
@@ -1039,9 +1039,9 @@ namespace QTBreadcrumbs
             {
                 return -1;
             }
-            for (int i = 0; i < arrXSeaprators.Length; i++)
+            for (int i = 0; i < arrXSeparators.Length; i++)
             {
-                if (pnt.X > arrXSeaprators[i] - 1 && pnt.X < arrXSeaprators[i] + SEPARATOR_WIDTH)
+                if (pnt.X > arrXSeparators[i] - 1 && pnt.X < arrXSeparators[i] + SEPARATOR_WIDTH)
                 {
                     index = i;
                     break;
