@@ -77,7 +77,7 @@ namespace QTBreadcrumbs
         int iCurrentNodeOver = -6;
         StringFormat stringFormat;
         List<IntPtr> lstPIDLs = new List<IntPtr>();
-        Rectangle RECT_UPPERBUTTON = new Rectangle(22, 0, 17, 24);
+        Rectangle RECT_UPPERBUTTON = new Rectangle(22, 0, SEPARATOR_WIDTH, 24);
 
         #region Events
         public event EventHandler RefreshButtonClicked;
@@ -184,7 +184,7 @@ namespace QTBreadcrumbs
             iSeparatorToDraw = -1;
             iStringToDraw = -1;
 
-            Boolean fMoveOccurred = false;
+            bool fMoveOccurred = false;
 
             if (arrXSeparators == null || arrXStrings == null || !fOncePainted)
             {
@@ -542,7 +542,7 @@ namespace QTBreadcrumbs
         ///<summary>When a key pressed.</summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            if (e.KeyChar == (char)27 /*Esc*/)
+            if (e.KeyChar == (char)Keys.Escape)
             {
                 fButtonPressing = false;
                 e.Handled = true;
@@ -632,7 +632,7 @@ namespace QTBreadcrumbs
                     {
                         if (fullWidth > summation + SEPARATOR_WIDTH + arrStringWidths[iStartLevel])
                         {
-                            summation += (SEPARATOR_WIDTH + arrStringWidths[iStartLevel]);
+                            summation += SEPARATOR_WIDTH + arrStringWidths[iStartLevel];
                         }
                         else
                         {
@@ -938,7 +938,7 @@ namespace QTBreadcrumbs
             {
                 short[] sh = new short[1];
                 Marshal.Copy(pIDL, sh, 0, 1);
-                size += (int)sh[0];
+                size += sh[0];
 
                 pIDL = PInvoke.ILGetNext(pIDL);
             }
@@ -949,7 +949,7 @@ namespace QTBreadcrumbs
                 // The +2 reserves room for the terminator; only size - 2 bytes are copied below,
                 // so the last two bytes of the array stay zero and end the list. Example: item
                 // sizes 20 and 14 with index 1 give size 36, copying 34 bytes.
-                size += (int)sh[0] + 2;
+                size += sh[0] + 2;
             }
             byte[] bytes = new byte[size];
             Marshal.Copy(pIDL_Current, bytes, 0, size - 2);

@@ -59,13 +59,13 @@ namespace QTBreadcrumbs {
 			if (this.imageList != null) {
 				// Icons are cached under the browsable path key, so each path asks the shell for
 				// its icon only once.
-				string l = Breadcrumbs.MakeBrowsablePath(s);
+				string path = Breadcrumbs.MakeBrowsablePath(s);
 				//创建缓存小图标
-				if (!this.imageList.Images.ContainsKey(l)) {
-					this.imageList.Images.Add(l, PInvoke.GetItemIcon(l));
+				if (!this.imageList.Images.ContainsKey(path)) {
+					this.imageList.Images.Add(path, PInvoke.GetItemIcon(path));
 				}
 				//绘制小图标
-				g.DrawImage(this.imageList.Images[l], new Rectangle(3, e.Bounds.Y + 3, 16, 16));
+				g.DrawImage(this.imageList.Images[path], new Rectangle(3, e.Bounds.Y + 3, 16, 16));
 			}
 			//绘制项文本
 			SolidBrush sb = new SolidBrush(this.ForeColor);
@@ -84,12 +84,12 @@ namespace QTBreadcrumbs {
 		public void SelectItem(bool fDown) {
 			// Empty list: arrow keys do nothing.
 			if (this.Items.Count > 0) {
-				int l = this.SelectedIndex;
+				int index = this.SelectedIndex;
 				// With no selection, down picks the first item and up the last; past either end
 				// the selection wraps around.
-				if (l == -1) { this.SelectedIndex = fDown ? 0 : this.Items.Count - 1; }
-				else if (fDown) { if (l < (this.Items.Count - 1)) { this.SelectedIndex = l + 1; } else { this.SelectedIndex = 0; } }
-				else { if (l == 0) { this.SelectedIndex = this.Items.Count - 1; } else { this.SelectedIndex = l - 1; } }
+				if (index == -1) { this.SelectedIndex = fDown ? 0 : this.Items.Count - 1; }
+				else if (fDown) { if (index < (this.Items.Count - 1)) { this.SelectedIndex = index + 1; } else { this.SelectedIndex = 0; } }
+				else { if (index == 0) { this.SelectedIndex = this.Items.Count - 1; } else { this.SelectedIndex = index - 1; } }
 			}
 		}
 
