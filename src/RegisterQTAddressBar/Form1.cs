@@ -404,7 +404,7 @@ namespace RegisterQTAddressBar {
             bool fInstalled_1 = CheckOtherProduct("QTTabBar");
             // Either sibling product's registry key marks the SHDocVw interop as shared. Uninstall
             // then leaves it in the GAC and keeps its native image.
-            fOtherProductNeededGacs_SHDocVw = (fInstalled_2) ? true : fInstalled_1;
+            fOtherProductNeededGacs_SHDocVw = fInstalled_2 || fInstalled_1;
         }
 
         private bool CheckOtherProduct(string productName) {
